@@ -7,7 +7,7 @@ using System.Net.Sockets;
 using System.IO.Ports;
 using Microsoft.Win32;
 using System.Threading;
-using SEC;
+using static HF_Reader.SEC;
 
 namespace HF_Reader {
     public partial class Form1 : Form {
