@@ -21,11 +21,11 @@ namespace HF_Reader {
         }
 
         /// <summary>
-        /// The IPv4 address of the first adapter that is up and not a loopback, or "" when there is none.
+        /// The IPv4 address of the first adapter that is not down nor a loopback, or "" when there is none.
         /// </summary>
         public static string GetUsedNetworkAdapterIP() {
             foreach (NetworkInterface adapter in NetworkInterface.GetAllNetworkInterfaces()) {
-                if (adapter.OperationalStatus != OperationalStatus.Up || adapter.NetworkInterfaceType == NetworkInterfaceType.Loopback)
+                if (adapter.OperationalStatus == OperationalStatus.Down || adapter.NetworkInterfaceType == NetworkInterfaceType.Loopback)
                     continue;
                 foreach (UnicastIPAddressInformation addr in adapter.GetIPProperties().UnicastAddresses) {
                     if (addr.Address.AddressFamily == AddressFamily.InterNetwork)
