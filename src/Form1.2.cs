@@ -463,6 +463,17 @@ namespace HF_Reader
             }
         }
 
+        /// <summary>
+        /// EXIT closes the window; each item of the VIEW menu selects the tab at its own position.
+        /// </summary>
+        private void menuItem_Click(object sender, EventArgs e)
+        {
+            if (sender == exitToolStripMenuItem)
+                Close();
+            else
+                tabControl.SelectedIndex = 查看ToolStripMenuItem.DropDownItems.IndexOf((ToolStripItem)sender);
+        }
+
         private void groupBox9_Enter(object sender, EventArgs e)
         {
 

@@ -465,15 +465,15 @@ namespace HF_Reader {
                 return;
             }
 
-            // Set before the connection check so that the "Already connected" message goes through
-            // the same flag path. It is cleared again on every exit from this method.
-            api.search_baud_flag = true;
-
             if (btnConnect.Text == "DISCONNECT") {
                 callBack("Already connected");
                 api.search_baud_flag = false;
                 return;
             }
+
+            // Set after the connection check, so that callBack does not drop the "Already
+            // connected" message. It is cleared again on every exit from this method.
+            api.search_baud_flag = true;
 
             int i;
             // Tries each rate in baudArr order. The index i doubles as the cbBaudrate index, so

@@ -17,7 +17,7 @@ ip link add va type veth peer name vb
 ip addr add 192.0.2.1/24 dev va
 ip link set va up
 ip link set vb up
-run=$(mktemp -d)
+run=$(mktemp -d /tmp/hf.XXXX)
 trap 'kill $(jobs -p) 2>/dev/null; rm -rf "$run"' EXIT
 export MONO_REGISTRY_PATH=$run/registry LD_PRELOAD=$PWD/stubs/bin/ptyioctl.so
 socat pty,raw,echo=0,link="$run/ttyA" pty,raw,echo=0,link="$run/ttyB" &

@@ -38,6 +38,61 @@ namespace HF_Reader.Tests {
             return (T)Form.Controls.Find(name, true).Single();
         }
 
+        public void Click(string name) {
+            Ui(() => C<Button>(name).PerformClick());
+        }
+
+        public string Text(string name) {
+            return Ui(() => C<Control>(name).Text);
+        }
+
+        public void Set(string name, string text) {
+            Ui(() => { C<Control>(name).Text = text; });
+        }
+
+        public void Tick(string name, bool ticked) {
+            Ui(() => { C<CheckBox>(name).Checked = ticked; });
+        }
+
+        public void Select(string combo, int index) {
+            Ui(() => { C<ComboBox>(combo).SelectedIndex = index; });
+        }
+
+        /// <summary>
+        /// Disconnects, goes back to the serial link, then shows the page with its log cleared.
+        /// </summary>
+        public void Start(string page, string log) {
+            Ui(() => C<TabControl>("tabControl").SelectedTab = C<TabPage>("sysPage"));
+            if (Text("btnConnect") == "DISCONNECT")
+                Click("btnConnect");
+            Tick("checkBox15", true);
+            Show(page, log);
+        }
+
+        public void Show(string page, string log) {
+            Ui(() => C<TabControl>("tabControl").SelectedTab = C<TabPage>(page));
+            Set(log, "");
+        }
+
+        /// <summary>
+        /// Connects at the selected baud rate over the serial link and shows the page.
+        /// </summary>
+        public void Connect(string page, string log) {
+            Start("sysPage", "textBox4");
+            Click("btnConnect");
+            Assert.Equal("DISCONNECT", Text("btnConnect"));
+            Show(page, log);
+        }
+
+        public bool WaitFor(Func<bool> condition, int ms = 5000) {
+            for (int waited = 0; waited < ms; waited += 100) {
+                if (Ui(condition))
+                    return true;
+                Thread.Sleep(100);
+            }
+            return Ui(condition);
+        }
+
         public void Dispose() {
             Ui(() => Form.Close());
             ui.Join();
