@@ -1,0 +1,92 @@
+using System.Linq;
+using System.Text.RegularExpressions;
+using System.Threading;
+using Xunit;
+
+namespace HF_Reader.Tests {
+    [Collection("app")]
+    public class ISO14443ATests {
+        private const string UID = "E5 3A 7C 19";
+        private App app;
+
+        public ISO14443ATests(App app) {
+            this.app = app;
+            app.Connect("tabPage1", "textBox15");
+        }
+
+        private string Log() {
+            return app.Text("textBox15");
+        }
+
+        private string LastReply() {
+            return Log().Split('\n').Last(l => l.StartsWith("<<"));
+        }
+
+        [Fact]
+        public void GetUidLogsTheCardsUid() {
+            app.Click("button12");
+            Assert.Contains("00 " + UID, LastReply());
+            Assert.Contains("success", LastReply());
+        }
+
+        [Fact]
+        public void AfterHaltOnlyGetUidWithAllFindsTheCard() {
+            app.Click("button11");
+            app.Click("button12");
+            Assert.Contains("failure", LastReply());
+            app.Tick("checkBox28", true);
+            Assert.False(app.Ui(() => app.C<System.Windows.Forms.CheckBox>("checkBox29").Checked));
+            app.Click("button12");
+            app.Tick("checkBox29", true);
+            Assert.Contains(UID, LastReply());
+        }
+
+        [Fact]
+        public void TwoBlocksWrittenAreReadBack() {
+            string data = string.Join(" ", Enumerable.Range(0x40, 32).Select(b => b.ToString("X2")));
+            app.Set("textBox100", "02");
+            app.Set("textBox99", "08");
+            app.Set("textBox27", data);
+            app.Click("button3");
+            Assert.Contains("success", LastReply());
+            app.Set("textBox26", "02");
+            app.Set("textBox11", "08");
+            app.Click("button1");
+            Assert.Contains(UID + " " + data, LastReply());
+        }
+
+        [Fact]
+        public void ValueBlockInitIncrementAndDecrement() {
+            app.Set("textBox101", "64 00 00 00");
+            app.Click("button25");
+            app.Set("textBox13", "05 00 00 00");
+            app.Click("button4");
+            Assert.Contains(UID + " 69 00 00 00", LastReply());
+            app.Set("textBox2", "02 00 00 00");
+            app.Click("button2");
+            Assert.Contains(UID + " 67 00 00 00", LastReply());
+        }
+
+        [Fact]
+        public void WrongKeyFails() {
+            app.Set("textBox10", "FF FF FF FF FF FE");
+            app.Click("button1");
+            app.Set("textBox10", "FF FF FF FF FF FF");
+            Assert.Contains("failure", LastReply());
+        }
+
+        [Theory]
+        [InlineData("checkBox1", ">>  AA 00 0A 20")]
+        [InlineData("checkBox33", ">>  AA 00 1A 21")]
+        public void TimedCommandRepeatsUntilUnticked(string box, string frame) {
+            app.Set("textBox26", "01");
+            app.Set("textBox100", "01");
+            app.Tick(box, true);
+            Assert.True(app.WaitFor(() => Regex.Matches(Log(), frame).Count >= 3));
+            app.Tick(box, false);
+            int sent = Regex.Matches(Log(), frame).Count;
+            Thread.Sleep(2500);
+            Assert.Equal(sent, Regex.Matches(Log(), frame).Count);
+        }
+    }
+}
