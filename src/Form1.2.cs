@@ -380,7 +380,7 @@ namespace HF_Reader
                 byte[] uidlist = new byte[256];
 
                 // Cleared before the inventory call, so it stays empty when the call fails.
-                textBox16.Text = "";
+                textBox81.Text = "";
                 if (api.API_ISO15693_Inventory(6, 0, null, 0, ref num, uidlist, ref errCode) != 0)
                 {
                     return;
@@ -394,7 +394,8 @@ namespace HF_Reader
                     resp += "==> UID" + (i + 1).ToString() + ":" + Util.bytesToHexString(uidlist, i * 10 + 2, i * 10 + 10);
                 }
 
-                // Only the first card's UID is shown, whatever num is.
+                // Every UID found is listed, and only the first card's UID goes to the UID fields.
+                textBox81.Text = resp;
                 textBox71.Text = Util.bytesToHexString(uidlist, 2, 10);
                 textBox77.Text = Util.bytesToHexString(uidlist, 2, 10);
 

@@ -809,7 +809,7 @@ namespace HF_Reader {
             int count = 0;
             // The inventory buffer holds 10-byte entries, so 256 bytes fits 25 cards.
             byte[] uid_list = new byte[256];
-            this.textBox16.Text ="";
+            this.textBox81.Text ="";
 
             if (api.API_ISO15693_Inventory(0x06, 0, null, 0, ref count, uid_list, ref errCode) != 0) {
             } else {
@@ -819,6 +819,7 @@ namespace HF_Reader {
                     // second card's UID begins at offset 12.
                     uidStr += "==> UID" + (i + 1).ToString() + ":" + Util.bytesToHexString(uid_list, i * 10 + 2, i * 10 + 10);
                 }
+                this.textBox81.Text = uidStr;
                 // Only the first card's UID is copied into the ISO15693 operation fields, so the
                 // read, write, AFI, DSFID, security and system-info buttons act on that card.
                 this.textBox71.Text = Util.bytesToHexString(uid_list, 2, 10);
