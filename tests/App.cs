@@ -84,6 +84,13 @@ namespace HF_Reader.Tests {
             Show(page, log);
         }
 
+        /// <summary>
+        /// The last received frame that a log shows, with its success or failure.
+        /// </summary>
+        public string LastReply(string log) {
+            return Text(log).Split('\n').Last(l => l.StartsWith("<<"));
+        }
+
         public bool WaitFor(Func<bool> condition, int ms = 5000) {
             for (int waited = 0; waited < ms; waited += 100) {
                 if (Ui(condition))

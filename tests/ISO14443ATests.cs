@@ -18,27 +18,24 @@ namespace HF_Reader.Tests {
             return app.Text("textBox15");
         }
 
-        private string LastReply() {
-            return Log().Split('\n').Last(l => l.StartsWith("<<"));
-        }
 
         [Fact]
         public void GetUidLogsTheCardsUid() {
             app.Click("button12");
-            Assert.Contains("00 " + UID, LastReply());
-            Assert.Contains("success", LastReply());
+            Assert.Contains("00 " + UID, app.LastReply("textBox15"));
+            Assert.Contains("success", app.LastReply("textBox15"));
         }
 
         [Fact]
         public void AfterHaltOnlyGetUidWithAllFindsTheCard() {
             app.Click("button11");
             app.Click("button12");
-            Assert.Contains("failure", LastReply());
+            Assert.Contains("failure", app.LastReply("textBox15"));
             app.Tick("checkBox28", true);
             Assert.False(app.Ui(() => app.C<System.Windows.Forms.CheckBox>("checkBox29").Checked));
             app.Click("button12");
             app.Tick("checkBox29", true);
-            Assert.Contains(UID, LastReply());
+            Assert.Contains(UID, app.LastReply("textBox15"));
         }
 
         [Fact]
@@ -48,11 +45,11 @@ namespace HF_Reader.Tests {
             app.Set("textBox99", "08");
             app.Set("textBox27", data);
             app.Click("button3");
-            Assert.Contains("success", LastReply());
+            Assert.Contains("success", app.LastReply("textBox15"));
             app.Set("textBox26", "02");
             app.Set("textBox11", "08");
             app.Click("button1");
-            Assert.Contains(UID + " " + data, LastReply());
+            Assert.Contains(UID + " " + data, app.LastReply("textBox15"));
         }
 
         [Fact]
@@ -61,10 +58,10 @@ namespace HF_Reader.Tests {
             app.Click("button25");
             app.Set("textBox13", "05 00 00 00");
             app.Click("button4");
-            Assert.Contains(UID + " 69 00 00 00", LastReply());
+            Assert.Contains(UID + " 69 00 00 00", app.LastReply("textBox15"));
             app.Set("textBox2", "02 00 00 00");
             app.Click("button2");
-            Assert.Contains(UID + " 67 00 00 00", LastReply());
+            Assert.Contains(UID + " 67 00 00 00", app.LastReply("textBox15"));
         }
 
         [Fact]
@@ -72,7 +69,7 @@ namespace HF_Reader.Tests {
             app.Set("textBox10", "FF FF FF FF FF FE");
             app.Click("button1");
             app.Set("textBox10", "FF FF FF FF FF FF");
-            Assert.Contains("failure", LastReply());
+            Assert.Contains("failure", app.LastReply("textBox15"));
         }
 
         [Theory]

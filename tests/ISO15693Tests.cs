@@ -13,9 +13,6 @@ namespace HF_Reader.Tests {
             app.Click("button33");
         }
 
-        private string LastReply() {
-            return app.Text("textBox58").Split('\n').Last(l => l.StartsWith("<<"));
-        }
 
         [Fact]
         public void InventoryListsBothCardsAndFillsTheUidFieldsWithTheFirst() {
@@ -30,11 +27,11 @@ namespace HF_Reader.Tests {
             app.Set("textBox75", "02");
             app.Set("textBox79", "A1 A2 A3 A4 B1 B2 B3 B4");
             app.Click("button34");
-            Assert.Contains("success", LastReply());
+            Assert.Contains("success", app.LastReply("textBox58"));
             app.Set("textBox73", "02");
             app.Set("textBox74", "02");
             app.Click("button29");
-            Assert.Contains("00 A1 A2 A3 A4 B1 B2 B3 B4", LastReply());
+            Assert.Contains("00 A1 A2 A3 A4 B1 B2 B3 B4", app.LastReply("textBox58"));
         }
 
         [Fact]
@@ -42,14 +39,14 @@ namespace HF_Reader.Tests {
             app.Set("textBox76", "05");
             app.Set("textBox75", "01");
             app.Click("button35");
-            Assert.Contains("success", LastReply());
+            Assert.Contains("success", app.LastReply("textBox58"));
             app.Click("button34");
-            Assert.Contains("failure", LastReply());
+            Assert.Contains("failure", app.LastReply("textBox58"));
             app.Set("textBox112", "22");
             app.Set("textBox110", "04");
             app.Set("textBox109", "02");
             app.Click("button49");
-            Assert.Contains("<<  AA 00 04 00 00 00 01", LastReply());
+            Assert.Contains("<<  AA 00 04 00 00 00 01", app.LastReply("textBox58"));
         }
 
         [Theory]
@@ -58,11 +55,11 @@ namespace HF_Reader.Tests {
         public void WriteSucceedsUntilLocked(string value, string write, string lockButton) {
             app.Set(value, "09");
             app.Click(write);
-            Assert.Contains("success", LastReply());
+            Assert.Contains("success", app.LastReply("textBox58"));
             app.Click(lockButton);
-            Assert.Contains("success", LastReply());
+            Assert.Contains("success", app.LastReply("textBox58"));
             app.Click(write);
-            Assert.Contains("failure", LastReply());
+            Assert.Contains("failure", app.LastReply("textBox58"));
         }
 
         [Fact]
@@ -83,20 +80,20 @@ namespace HF_Reader.Tests {
             app.Set("textBox73", "00");
             app.Set("textBox74", "01");
             app.Click("button29");
-            Assert.Contains("failure", LastReply());
+            Assert.Contains("failure", app.LastReply("textBox58"));
             app.Click("button18");
             app.Click("button29");
             app.Set("textBox72", "22");
-            Assert.Contains("success", LastReply());
+            Assert.Contains("success", app.LastReply("textBox58"));
         }
 
         [Fact]
         public void SystemInfoAndTheTransparentGetSystemInfoAnswer() {
             app.Set("textBox116", "22");
             app.Click("button50");
-            Assert.Contains("00 0F " + UID1, LastReply());
+            Assert.Contains("00 0F " + UID1, app.LastReply("textBox58"));
             app.Click("button48");
-            Assert.Contains("00 00 0F " + UID1, LastReply());
+            Assert.Contains("00 00 0F " + UID1, app.LastReply("textBox58"));
         }
     }
 }

@@ -40,7 +40,7 @@ namespace HF_Reader.Tests {
             app.Connect("sysPage", "textBox4");
             app.Select("comboBox1", 2);
             app.Click("button32");
-            Assert.EndsWith("success", Log().Split('\n').Last(l => l.Contains("<<")).Trim());
+            Assert.Contains("success", app.LastReply("textBox4"));
             app.Start("sysPage", "textBox4");
             app.Select("cbBaudrate", 0);
             app.Click("button10");

@@ -10,9 +10,6 @@ namespace HF_Reader.Tests {
             this.app = app;
         }
 
-        private string LastReply(string log) {
-            return app.Text(log).Split('\n').Last(l => l.StartsWith("<<"));
-        }
 
         [Fact]
         public void UltralightSearchAndHalt() {
@@ -20,7 +17,7 @@ namespace HF_Reader.Tests {
             app.Click("button6");
             Assert.Equal("E5 3A 7C 19", app.Text("textBox16"));
             app.Click("button5");
-            Assert.Contains("success", LastReply("textBox45"));
+            Assert.Contains("success", app.LastReply("textBox45"));
             app.Click("button6");
             app.Tick("checkBox13", true);
             app.Click("button6");
@@ -45,13 +42,13 @@ namespace HF_Reader.Tests {
         public void CpuApduAnswersAfterRatsAndNotAfterAntennaReset() {
             app.Connect("tabPage3", "textBox46");
             app.Click("button14");
-            Assert.Contains("<<  AA 00 07 00 06 77 77 81 02 80", LastReply("textBox46"));
+            Assert.Contains("<<  AA 00 07 00 06 77 77 81 02 80", app.LastReply("textBox46"));
             app.Click("btnApdu");
-            Assert.Matches("<<  AA 00 0B 00 ([0-9A-F]{2} ){8}90 00 ", LastReply("textBox46"));
+            Assert.Matches("<<  AA 00 0B 00 ([0-9A-F]{2} ){8}90 00 ", app.LastReply("textBox46"));
             app.Click("button13");
-            Assert.Contains("success", LastReply("textBox46"));
+            Assert.Contains("success", app.LastReply("textBox46"));
             app.Click("btnApdu");
-            Assert.Contains("failure", LastReply("textBox46"));
+            Assert.Contains("failure", app.LastReply("textBox46"));
         }
 
         [Fact]
@@ -60,19 +57,19 @@ namespace HF_Reader.Tests {
             app.Click("button20");
             Assert.Equal("11 22 33 44", app.Text("textBox60"));
             app.Click("button19");
-            Assert.Contains("50 11 22 33 44", LastReply("textBox47"));
+            Assert.Contains("50 11 22 33 44", app.LastReply("textBox47"));
             app.Click("button40");
-            Assert.Contains("success", LastReply("textBox47"));
+            Assert.Contains("success", app.LastReply("textBox47"));
             app.Set("textBox69", "00 84 00 00 04");
             app.Click("button22");
-            Assert.Matches("<<  AA 00 07 00 ([0-9A-F]{2} ){4}90 00 ", LastReply("textBox47"));
+            Assert.Matches("<<  AA 00 07 00 ([0-9A-F]{2} ){4}90 00 ", app.LastReply("textBox47"));
             app.Click("button39");
-            Assert.Contains("success", LastReply("textBox47"));
+            Assert.Contains("success", app.LastReply("textBox47"));
             app.Click("button20");
-            Assert.Contains("failure", LastReply("textBox47"));
+            Assert.Contains("failure", app.LastReply("textBox47"));
             app.Click("button23");
             app.Click("button20");
-            Assert.Contains("success", LastReply("textBox47"));
+            Assert.Contains("success", app.LastReply("textBox47"));
         }
     }
 }
