@@ -419,10 +419,11 @@ namespace HF_Reader
 
         private void checkBox1_CheckedChanged(object sender, EventArgs e)
         {
+            // checkBox1 and checkBox33 exclude each other because both use timer1. checkBox33 is
+            // unticked first, so its handler cannot stop the timer that this one starts.
+            if (checkBox1.Checked) checkBox33.Checked = false;
             timer_req_type = 0;
             timer1.Enabled = checkBox1.Checked;
-            // checkBox1 and checkBox33 exclude each other because both use timer1.
-            if (checkBox1.Checked) checkBox33.Checked = false;
         }
 
         private void checkBox27_CheckedChanged(object sender, EventArgs e)

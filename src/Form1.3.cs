@@ -1082,7 +1082,6 @@ namespace HF_Reader
             this.textBox81.ReadOnly = true;
             this.textBox81.Location = new Point(80, 40);
             this.textBox81.Name = "textBox81";
-            this.textBox81.Size = new Size(210, 23);
             this.button33.Font = new Font("EurostileT", 10.5f, FontStyle.Bold);
             this.button33.Location = new Point(300, 36);
             this.button33.Name = "button33";

@@ -556,6 +556,7 @@ namespace HF_Reader {
                     cbPort.Items.Add(strMsg);
                 }
                 cbPort.SelectedIndex = strPort.Length - 1;
+                RegKey.Close();
             }
 
             
@@ -598,7 +599,9 @@ namespace HF_Reader {
         private void connected_tcp_opt() {
             if (btnConnect.Text == "CONNECT") {
 
-                // Assumes comboBox3 holds ComboxItemValue entries and has a selection.
+                // Returns when no reader is selected; comboBox3 holds ComboxItemValue entries.
+                if (comboBox3.SelectedItem == null)
+                    return;
                 string ip = ((ComboxItemValue)comboBox3.SelectedItem).Text;
                 int port;
                 if (!int.TryParse(this.textBox18.Text, out port)) {

@@ -315,6 +315,11 @@ namespace HF_Reader {
                 try {
                     if ((revLength = clientSocket.Receive(readBuffer)) > 0) //读取返回
                     {
+                        // A reply can arrive in several segments: read on until the frame is whole.
+                        int n = revLength;
+                        while (n > 0 && (revLength < 3 || revLength < readBuffer[2] + 5)) {
+                            revLength += n = clientSocket.Receive(readBuffer, revLength, readBuffer.Length - revLength, SocketFlags.None);
+                        }
                         if (revLength >= 3) {
                             frmLen = readBuffer[2];
                             frmLen += 5;

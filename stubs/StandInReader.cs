@@ -109,6 +109,7 @@ namespace HF_Reader {
         }
 
         static void ServeTcp(TcpClient client) {
+            client.NoDelay = true;
             using (NetworkStream stream = client.GetStream()) {
                 List<byte> buffer = new List<byte>();
                 byte[] chunk = new byte[256];
@@ -118,8 +119,12 @@ namespace HF_Reader {
                     byte[] frame;
                     while ((frame = NextFrame(buffer)) != null) {
                         byte[] reply = Handle(frame);
-                        if (reply != null)
-                            stream.Write(reply, 0, reply.Length);
+                        if (reply != null) {
+                            // As from a serial-to-network bridge, the reply leaves in two segments.
+                            stream.Write(reply, 0, 3);
+                            Thread.Sleep(20);
+                            stream.Write(reply, 3, reply.Length - 3);
+                        }
                     }
                 }
             }

@@ -85,5 +85,19 @@ namespace HF_Reader.Tests {
             Thread.Sleep(2500);
             Assert.Equal(sent, Regex.Matches(Log(), frame).Count);
         }
+
+        [Fact]
+        public void TimedReadTakesOverFromTimedWrite() {
+            app.Set("textBox26", "01");
+            app.Set("textBox100", "01");
+            app.Tick("checkBox33", true);
+            app.Tick("checkBox1", true);
+            try {
+                Assert.False(app.Ui(() => app.C<System.Windows.Forms.CheckBox>("checkBox33").Checked));
+                Assert.True(app.WaitFor(() => Regex.Matches(Log(), ">>  AA 00 0A 20").Count >= 3));
+            } finally {
+                app.Tick("checkBox1", false);
+            }
+        }
     }
 }

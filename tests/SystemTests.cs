@@ -68,7 +68,18 @@ namespace HF_Reader.Tests {
             app.Click("btnConnect");
             Assert.Contains("Connect success", Log());
             Assert.Equal("HF STAND-IN V1.0", app.Text("textBox96"));
+            Assert.Matches("^([0-9A-F]{2} ){7}[0-9A-F]{2}$", app.Text("textBox92"));
             app.Click("btnConnect");
+        }
+
+        [Fact]
+        public void TcpConnectWithNoReaderSelectedDoesNothing() {
+            app.Start("sysPage", "textBox4");
+            app.Tick("checkBox16", true);
+            app.Ui(() => app.C<ComboBox>("comboBox3").Items.Clear());
+            app.Click("btnConnect");
+            Assert.Equal("", Log());
+            Assert.Equal("CONNECT", app.Text("btnConnect"));
         }
 
         [Fact]
