@@ -22,6 +22,17 @@ namespace HF_Reader.Tests {
         }
 
         [Fact]
+        public void TimedInventoryListsBothCards() {
+            app.Set("textBox81", "");
+            app.Tick("checkBox27", true);
+            try {
+                Assert.True(app.WaitFor(() => app.C<System.Windows.Forms.TextBox>("textBox81").Text == "==> UID1:" + UID1 + "==> UID2:" + UID2));
+            } finally {
+                app.Tick("checkBox27", false);
+            }
+        }
+
+        [Fact]
         public void TwoBlocksWrittenAreReadBack() {
             app.Set("textBox76", "02");
             app.Set("textBox75", "02");
