@@ -36,7 +36,7 @@ namespace HF_Reader {
         public static string bytesToHexString(byte[] bytes, int start, int end) {
             StringBuilder sb = new StringBuilder();
             for (int i = start; i < end; i++) {
-                sb.Append(bytes[i].ToString("X2")).Append(i < end - 1 ? " " : "");
+                sb.Append(byteToHex(bytes[i])).Append(i < end - 1 ? " " : "");
             }
             return sb.ToString();
         }
