@@ -8,7 +8,7 @@ namespace HF_Reader
     {
         /// <summary>
         /// Creates the form's controls, menus and timers, lays out the System and ISO14443A tabs and
-        /// the tab control, and hands the other tabs to InitializeComponentPart3.
+        /// the tab control, and hands the other tabs to InitializeCardTabs.
         /// </summary>
         private void InitializeComponent()
         {
@@ -1222,7 +1222,7 @@ namespace HF_Reader
             this.button38.Size = new Size(85, 28);
             this.button38.Text = "CLEAR";
             this.button38.Click += new EventHandler(this.button38_Click);
-            this.InitializeComponentPart3();
+            this.InitializeCardTabs();
             this.timer1.Interval = 1000;
             this.timer1.Tick += new EventHandler(this.timer1_Tick);
             this.timer2.Interval = 1500;

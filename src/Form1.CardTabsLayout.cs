@@ -12,7 +12,7 @@ namespace HF_Reader
         /// Lays out the Ultralight, CPU, Type B and 15693 tabs and hooks up their button click
         /// handlers.
         /// </summary>
-        private void InitializeComponentPart3()
+        private void InitializeCardTabs()
         {
             this.button12.Click += new EventHandler(this.button12_Click);
             this.tabPage2.BackColor = Color.White;
