@@ -316,7 +316,7 @@ namespace HF_Reader
             this.label37 = new Label();
             this.button7 = new Button();
             this.timer1 = new System.Windows.Forms.Timer(this.components);
-            this.STSTEM = new ToolStripMenuItem();
+            this.SYSTEM = new ToolStripMenuItem();
             this.ISO14443A = new ToolStripMenuItem();
             this.ULTRALIGHT = new ToolStripMenuItem();
             this.CPU = new ToolStripMenuItem();
@@ -352,12 +352,12 @@ namespace HF_Reader
             this.exitToolStripMenuItem.Name = "exitToolStripMenuItem";
             this.exitToolStripMenuItem.Text = "EXIT";
             this.exitToolStripMenuItem.Click += new EventHandler(this.menuItem_Click);
-            this.查看ToolStripMenuItem.DropDownItems.AddRange(new ToolStripItem[] { this.STSTEM, this.ISO14443A, this.ULTRALIGHT, this.CPU, this.ISO14443B, this.ISO15693 });
+            this.查看ToolStripMenuItem.DropDownItems.AddRange(new ToolStripItem[] { this.SYSTEM, this.ISO14443A, this.ULTRALIGHT, this.CPU, this.ISO14443B, this.ISO15693 });
             this.查看ToolStripMenuItem.Name = "查看ToolStripMenuItem";
             this.查看ToolStripMenuItem.Text = "VIEW";
-            this.STSTEM.Name = "STSTEM";
-            this.STSTEM.Text = "SYSTEM";
-            this.STSTEM.Click += new EventHandler(this.menuItem_Click);
+            this.SYSTEM.Name = "SYSTEM";
+            this.SYSTEM.Text = "SYSTEM";
+            this.SYSTEM.Click += new EventHandler(this.menuItem_Click);
             this.ISO14443A.Name = "ISO14443A";
             this.ISO14443A.Text = "ISO14443A";
             this.ISO14443A.Click += new EventHandler(this.menuItem_Click);

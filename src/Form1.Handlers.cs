@@ -84,12 +84,12 @@ namespace HF_Reader
 
             // The frame is the payload preceded by one length byte. For the text "00A4" the array
             // sent is 02 00 A4.
-            List<byte> sendDate = new List<byte>();
+            List<byte> sendData = new List<byte>();
             byte len = (byte)Util.hexStringtoBytes(textBox69.Text).Length;
-            sendDate.Add(len);
-            sendDate.AddRange(Util.hexStringtoBytes(textBox69.Text));
+            sendData.Add(len);
+            sendData.AddRange(Util.hexStringtoBytes(textBox69.Text));
 
-            if (api.API_ISO14443B_Transfer_Command(sendDate.ToArray(), outbuff, ref outLen, ref errCode) != (byte)HF.STATUS.SUCCESS)
+            if (api.API_ISO14443B_Transfer_Command(sendData.ToArray(), outbuff, ref outLen, ref errCode) != (byte)HF.STATUS.SUCCESS)
             {
             }
         }
@@ -111,9 +111,8 @@ namespace HF_Reader
             // gives (1 << 1) | 0 = 2.
             byte mode = (byte)((card << 1) | KeyB);
 
-            byte[] iCardNum = new byte[4];
-            byte[] snr = new byte[64];
-            api.API_MF_InitVal(mode, Util.hexToByte(textBox102.Text), Util.hexStringtoBytes(textBox17.Text), Util.hexStringtoBytes(textBox101.Text), iCardNum, ref errCode);
+            byte[] uid = new byte[4];
+            api.API_MF_InitVal(mode, Util.hexToByte(textBox102.Text), Util.hexStringtoBytes(textBox17.Text), Util.hexStringtoBytes(textBox101.Text), uid, ref errCode);
         }
 
         ///////INC///////////
@@ -124,9 +123,9 @@ namespace HF_Reader
             byte card = (byte)(checkBox9.Checked == true ? 0 : 1);
             byte mode = (byte)((card << 1) | KeyB);
 
-            byte[] iCardNum = new byte[4];
-            byte[] snr = new byte[64];
-            api.API_MF_Inc(mode, Util.hexToByte(textBox14.Text), Util.hexStringtoBytes(textBox12.Text), Util.hexStringtoBytes(textBox13.Text), iCardNum, snr, ref errCode);
+            byte[] uid = new byte[4];
+            byte[] curValue = new byte[64];
+            api.API_MF_Inc(mode, Util.hexToByte(textBox14.Text), Util.hexStringtoBytes(textBox12.Text), Util.hexStringtoBytes(textBox13.Text), uid, curValue, ref errCode);
         }
 
         ///////DEC////////
@@ -137,9 +136,9 @@ namespace HF_Reader
             byte card = (byte)(checkBox5.Checked == true ? 0 : 1);
             byte mode = (byte)((card << 1) | KeyB);
 
-            byte[] iCardNum = new byte[4];
-            byte[] snr = new byte[64];
-            api.API_MF_Dec(mode, Util.hexToByte(textBox8.Text), Util.hexStringtoBytes(textBox1.Text), Util.hexStringtoBytes(textBox2.Text), iCardNum, snr, ref errCode);
+            byte[] uid = new byte[4];
+            byte[] curValue = new byte[64];
+            api.API_MF_Dec(mode, Util.hexToByte(textBox8.Text), Util.hexStringtoBytes(textBox1.Text), Util.hexStringtoBytes(textBox2.Text), uid, curValue, ref errCode);
         }
 
         ///////write////////
@@ -161,10 +160,10 @@ namespace HF_Reader
             byte card = (byte)(checkBox36.Checked == true ? 0 : 1);
             byte mode = (byte)((card << 1) | KeyB);
 
-            byte[] iCardNum = new byte[4];
+            byte[] uid = new byte[4];
             byte[] wdatalist = Util.hexStringtoBytes(textBox27.Text);
             // The full parsed data length is passed along with the buffer.
-            api.API_MF_Write(mode, Util.hexToByte(textBox100.Text), Util.hexToByte(textBox99.Text), Util.hexStringtoBytes(textBox98.Text), wdatalist, wdatalist.Length, iCardNum, ref errCode);
+            api.API_MF_Write(mode, Util.hexToByte(textBox100.Text), Util.hexToByte(textBox99.Text), Util.hexStringtoBytes(textBox98.Text), wdatalist, wdatalist.Length, uid, ref errCode);
             Application.DoEvents();
             button3.Enabled = true;
         }
@@ -365,10 +364,10 @@ namespace HF_Reader
                 // and checkBox31 (bit 1).
                 byte mode = (byte)((card << 1) | KeyB);
 
-                byte[] iCardNum = new byte[4];
-                byte[] snr = new byte[64];
+                byte[] uid = new byte[4];
+                byte[] data = new byte[64];
                 int outLen = 0;
-                if (api.API_MF_Read(mode, Util.hexToByte(textBox26.Text), Util.hexToByte(textBox11.Text), Util.hexStringtoBytes(textBox10.Text), snr, ref outLen, iCardNum, ref errCode) != 0)
+                if (api.API_MF_Read(mode, Util.hexToByte(textBox26.Text), Util.hexToByte(textBox11.Text), Util.hexStringtoBytes(textBox10.Text), data, ref outLen, uid, ref errCode) != 0)
                 {
                     return;
                 }
@@ -577,11 +576,10 @@ namespace HF_Reader
         {
             byte[] data;
             // The loop ends when Receive returns null. Each reply is mapped onto SEC.CFGBody by
-            // BytesToStuct.
+            // BytesToStruct.
             while ((data = udp.Receive()) != null)
             {
-                SEC.CFGBody tt = (SEC.CFGBody)SEC.BytesToStuct(data, typeof(SEC.CFGBody));
-                cfgbodyList.Add(tt);
+                cfgbodyList.Add((SEC.CFGBody)SEC.BytesToStruct(data, typeof(SEC.CFGBody)));
             }
             
             if (cfgbodyList.Count > 0)

@@ -315,7 +315,7 @@ namespace HF_Reader {
         private Label label37;
         private Button button7;
         private System.Windows.Forms.Timer timer1;
-        private ToolStripMenuItem STSTEM;
+        private ToolStripMenuItem SYSTEM;
         private ToolStripMenuItem ISO14443A;
         private ToolStripMenuItem ULTRALIGHT;
         private ToolStripMenuItem CPU;
@@ -422,12 +422,12 @@ namespace HF_Reader {
             button1.Enabled = false;
 
 
-            // Bit 0 of mode is the card type and bit 1 is the addressing flag. A ticked box gives
-            // 0 for that bit. For example, both boxes unticked gives (1 << 1) | 1 = 3, and only
-            // checkBox31 ticked gives 1.
-            byte card_type = (byte)(checkBox32.Checked == true ? 0x00 : 0x01);
-            byte is_addr = (byte)(checkBox31.Checked == true ? 0x00 : 0x01);
-            byte mode = (byte)((is_addr << 1) | card_type);
+            // Bit 0 of mode is the key (KEY A or B) and bit 1 the request mode (IDLE or ALL). A
+            // ticked box gives 0 for that bit. For example, both boxes unticked gives
+            // (1 << 1) | 1 = 3, and only checkBox31 ticked gives 1.
+            byte KeyB = (byte)(checkBox32.Checked == true ? 0x00 : 0x01);
+            byte card = (byte)(checkBox31.Checked == true ? 0x00 : 0x01);
+            byte mode = (byte)((card << 1) | KeyB);
 
             byte[] status = new byte[4];
             byte[] data = new byte[256];

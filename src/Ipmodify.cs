@@ -33,7 +33,7 @@ namespace HF_Reader
         private void btnModify_Click(object sender, EventArgs e)
         {
             cfg.LocalIP = tbIP.Text.Split('.').Select(byte.Parse).ToArray();
-            byte[] packet = Encoding.ASCII.GetBytes("SETI").Concat(SEC.StuctToBytes(cfg)).ToArray();
+            byte[] packet = Encoding.ASCII.GetBytes("SETI").Concat(SEC.StructToBytes(cfg)).ToArray();
             udp.Send(packet, packet.Length);
             Close();
         }

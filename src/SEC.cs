@@ -15,7 +15,7 @@ namespace HF_Reader {
             public byte[] LocalIP;
         }
 
-        public static object BytesToStuct(byte[] bytes, Type type) {
+        public static object BytesToStruct(byte[] bytes, Type type) {
             int size = Marshal.SizeOf(type);
             IntPtr buffer = Marshal.AllocHGlobal(size);
             try {
@@ -26,7 +26,7 @@ namespace HF_Reader {
             }
         }
 
-        public static byte[] StuctToBytes(object structure) {
+        public static byte[] StructToBytes(object structure) {
             int size = Marshal.SizeOf(structure);
             byte[] bytes = new byte[size];
             IntPtr buffer = Marshal.AllocHGlobal(size);
