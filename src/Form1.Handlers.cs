@@ -205,8 +205,7 @@ namespace HF_Reader
         ///////Write////
         private void btnULWrite_Click(object sender, EventArgs e)
         {
-            byte[] sendData;
-            sendData = Util.hexStringtoBytes(tbULWriteData.Text);
+            byte[] sendData = Util.hexStringtoBytes(tbULWriteData.Text);
             // At least 4 bytes are required. Any extra bytes are still passed on unchanged.
             if (sendData.Length < 4)
             {
@@ -242,113 +241,113 @@ namespace HF_Reader
         /// </summary>
         private void checkBox29_CheckedChanged(object sender, EventArgs e)
         {
-            checkBox28.Checked = (checkBox29.Checked == true ? 0 : 1) != 0;
+            checkBox28.Checked = !checkBox29.Checked;
         }
 
         private void checkBox28_CheckedChanged(object sender, EventArgs e)
         {
-            checkBox29.Checked = (checkBox28.Checked == true ? 0 : 1) != 0;
+            checkBox29.Checked = !checkBox28.Checked;
         }
 
         private void checkBox30_CheckedChanged(object sender, EventArgs e)
         {
-            checkBox32.Checked = (checkBox30.Checked == true ? 0 : 1) != 0;
+            checkBox32.Checked = !checkBox30.Checked;
         }
 
         private void checkBox32_CheckedChanged(object sender, EventArgs e)
         {
-            checkBox30.Checked = (checkBox32.Checked == true ? 0 : 1) != 0;
+            checkBox30.Checked = !checkBox32.Checked;
         }
 
         private void checkBox2_CheckedChanged(object sender, EventArgs e)
         {
-            checkBox31.Checked = (checkBox2.Checked == true ? 0 : 1) != 0;
+            checkBox31.Checked = !checkBox2.Checked;
         }
 
         private void checkBox31_CheckedChanged(object sender, EventArgs e)
         {
-            checkBox2.Checked = (checkBox31.Checked == true ? 0 : 1) != 0;
+            checkBox2.Checked = !checkBox31.Checked;
         }
 
         private void checkBox35_CheckedChanged(object sender, EventArgs e)
         {
-            checkBox37.Checked = (checkBox35.Checked == true ? 0 : 1) != 0;
+            checkBox37.Checked = !checkBox35.Checked;
         }
 
         private void checkBox37_CheckedChanged(object sender, EventArgs e)
         {
-            checkBox35.Checked = (checkBox37.Checked == true ? 0 : 1) != 0;
+            checkBox35.Checked = !checkBox37.Checked;
         }
 
         private void checkBox34_CheckedChanged(object sender, EventArgs e)
         {
-            checkBox36.Checked = (checkBox34.Checked == true ? 0 : 1) != 0;
+            checkBox36.Checked = !checkBox34.Checked;
         }
 
         private void checkBox36_CheckedChanged(object sender, EventArgs e)
         {
-            checkBox34.Checked = (checkBox36.Checked == true ? 0 : 1) != 0;
+            checkBox34.Checked = !checkBox36.Checked;
         }
 
 
         private void checkBox39_CheckedChanged(object sender, EventArgs e)
         {
-            checkBox12.Checked = (checkBox39.Checked == true ? 0 : 1) != 0;
+            checkBox12.Checked = !checkBox39.Checked;
         }
 
         private void checkBox12_CheckedChanged(object sender, EventArgs e)
         {
-            checkBox39.Checked = (checkBox12.Checked == true ? 0 : 1) != 0;
+            checkBox39.Checked = !checkBox12.Checked;
         }
 
         private void checkBox11_CheckedChanged(object sender, EventArgs e)
         {
-            checkBox38.Checked = (checkBox11.Checked == true ? 0 : 1) != 0;
+            checkBox38.Checked = !checkBox11.Checked;
         }
 
         private void checkBox38_CheckedChanged(object sender, EventArgs e)
         {
-            checkBox11.Checked = (checkBox38.Checked == true ? 0 : 1) != 0;
+            checkBox11.Checked = !checkBox38.Checked;
         }
 
         private void checkBox8_CheckedChanged(object sender, EventArgs e)
         {
-            checkBox10.Checked = (checkBox8.Checked == true ? 0 : 1) != 0;
+            checkBox10.Checked = !checkBox8.Checked;
         }
 
         private void checkBox7_CheckedChanged(object sender, EventArgs e)
         {
-            checkBox9.Checked = (checkBox7.Checked == true ? 0 : 1) != 0;
+            checkBox9.Checked = !checkBox7.Checked;
         }
 
         private void checkBox9_CheckedChanged(object sender, EventArgs e)
         {
-            checkBox7.Checked = (checkBox9.Checked == true ? 0 : 1) != 0;
+            checkBox7.Checked = !checkBox9.Checked;
         }
 
         private void checkBox4_CheckedChanged(object sender, EventArgs e)
         {
-            checkBox6.Checked = (checkBox4.Checked == true ? 0 : 1) != 0;
+            checkBox6.Checked = !checkBox4.Checked;
         }
 
         private void checkBox6_CheckedChanged(object sender, EventArgs e)
         {
-            checkBox4.Checked = (checkBox6.Checked == true ? 0 : 1) != 0;
+            checkBox4.Checked = !checkBox6.Checked;
         }
 
         private void checkBox5_CheckedChanged(object sender, EventArgs e)
         {
-            checkBox3.Checked = (checkBox5.Checked == true ? 0 : 1) != 0;
+            checkBox3.Checked = !checkBox5.Checked;
         }
 
         private void checkBox3_CheckedChanged(object sender, EventArgs e)
         {
-            checkBox5.Checked = (checkBox3.Checked == true ? 0 : 1) != 0;
+            checkBox5.Checked = !checkBox3.Checked;
         }
 
         private void checkBox13_CheckedChanged(object sender, EventArgs e)
         {
-            checkBox14.Checked = (checkBox13.Checked == true ? 0 : 1) != 0;
+            checkBox14.Checked = !checkBox13.Checked;
         }
 
         private void timer1_Tick(object sender, EventArgs e)

@@ -479,7 +479,7 @@ namespace HF_Reader {
             // Tries each rate in baudArr order. The index i doubles as the cbBaudrate index, so
             // baudArr must stay in the same order as the items added in Form1_Load. For example, a
             // hit at i = 2 selects 38400.
-            for (i = 0; i < 5; i++) {
+            for (i = 0; i < baudArr.Length; i++) {
                 // A port that fails to open at one rate is skipped, and the next rate is tried.
                 int connected = api.openPort(cbPort.SelectedItem.ToString(), baudArr[i], databits, parity, stopbits);
                 if (connected != 0) {
@@ -500,8 +500,9 @@ namespace HF_Reader {
                 }
             }
             api.search_baud_flag = false;
-            // i reaches 5 only when the loop ran out without a break, meaning no rate answered.
-            if (i == 5)
+            // i reaches baudArr.Length only when the loop ran out without a break, meaning no rate
+            // answered.
+            if (i == baudArr.Length)
                 callBack("Search fail\r\n");
             else
                 callBack("Search buadrate success\r\n");
@@ -581,8 +582,7 @@ namespace HF_Reader {
 
                     // Fills the version box from the whole 50-byte buffer, not just version_len
                     // bytes.
-                    System.Text.ASCIIEncoding asciiEncoding = new System.Text.ASCIIEncoding();
-                    this.textBox96.Text = asciiEncoding.GetString(version);
+                    this.textBox96.Text = Encoding.ASCII.GetString(version);
                     // Pause between the version reply and the serial-number command.
                     Thread.Sleep(200);
 

@@ -58,7 +58,7 @@ namespace HF_Reader {
                 // set serial port parameters
                 port.PortName = portName;
                 port.BaudRate = baudrate;
-                port.DataBits = (int)dataBits;
+                port.DataBits = dataBits;
                 port.Parity = parity;
                 port.StopBits = stopBits;
                 port.ReadTimeout = READ_TIMEOUT;
@@ -154,7 +154,7 @@ namespace HF_Reader {
             sendBuffer[5 + inLen] = 0xBB;
 
             if (port.IsOpen) {
-                if (port.BytesToRead > 0 && port.BytesToRead < 2048) {
+                if (port.BytesToRead > 0 && port.BytesToRead < revBuffer.Length) {
                     port.Read(revBuffer, 0, port.BytesToRead);
                 }
                 port.Write(sendBuffer, 0, 6 + inLen);
@@ -186,15 +186,13 @@ namespace HF_Reader {
                     int tempLength = port.BytesToRead;
                     if (tempLength > 0) {
                         try {
-                            int length = 0;
-                            length = port.Read(revBuffer, readLen, Math.Min(tempLength, revBuffer.Length - readLen));
-                            readLen += length;
+                            readLen += port.Read(revBuffer, readLen, Math.Min(tempLength, revBuffer.Length - readLen));
                             if (frmLen == 0 && readLen >= 3) {
                                 frmLen = revBuffer[2];
                                 frmLen += 5;
                             }
-                            if (frmLen >= 2048) {
-                                frmLen = 2047;
+                            if (frmLen >= revBuffer.Length) {
+                                frmLen = revBuffer.Length - 1;
                                 break;
                             }
                             if (readLen > 0 && frmLen > 0 && readLen >= frmLen) {
@@ -405,7 +403,7 @@ namespace HF_Reader {
         /// <param name="errCode"></param>
         /// <returns></returns>
         public int API_GetSerNum(byte[] sn, ref byte errCode) {
-            int sta = Function((byte)0, 0x83, null, 0, outdata, ref outlen, ref errCode);
+            int sta = Function(0, 0x83, null, 0, outdata, ref outlen, ref errCode);
             if (sta == 0) {
                 Array.Copy(outdata, 1, sn, 0, 8);
             }
@@ -420,7 +418,7 @@ namespace HF_Reader {
         /// <param name="errCode"></param>
         /// <returns></returns>
         public int API_GetVersionNum(byte[] version, ref int verlen, ref byte errCode) {
-            int sta = Function((byte)0, 0x86, null, 0, outdata, ref outlen, ref errCode);
+            int sta = Function(0, 0x86, null, 0, outdata, ref outlen, ref errCode);
             if (sta == 0) {
                 verlen = outlen;
                 sta = copyReply(outdata, 0, outlen, version, verlen);
@@ -922,35 +920,28 @@ namespace HF_Reader {
         }
 
         public int API_ISO14443B_Request(byte[] outdata, ref int outlen, ref byte errCode) {
-            int rtnCode = Function((byte)device_addr, 0x09, null, 0, outdata, ref outlen, ref errCode);
-            return rtnCode;
+            return Function((byte)device_addr, 0x09, null, 0, outdata, ref outlen, ref errCode);
         }
 
         public int API_ISO14443B_AnticollB(byte[] outdata, ref int outlen, ref byte errCode) {
-            int rtnCode = Function((byte)device_addr, 0x0A, null, 0, outdata, ref outlen, ref errCode);
-            return rtnCode;
+            return Function((byte)device_addr, 0x0A, null, 0, outdata, ref outlen, ref errCode);
         }
 
         public int API_ISO14443B_Attrib(byte[] serial_id, byte[] outdata, ref int outlen, ref byte errCode) {
-            int rtnCode = Function((byte)device_addr, 0x0B, serial_id, serial_id.Length, outdata, ref outlen, ref errCode);
-            return rtnCode;
+            return Function((byte)device_addr, 0x0B, serial_id, serial_id.Length, outdata, ref outlen, ref errCode);
 
         }
 
         public int API_ISO14443B_RST(byte[] outdata, ref int outlen, ref byte errCode) {
-            int rtnCode = Function((byte)device_addr, 0x0C, null, 0, outdata, ref outlen, ref errCode);
-
-            return rtnCode;
+            return Function((byte)device_addr, 0x0C, null, 0, outdata, ref outlen, ref errCode);
         }
 
         public int API_ISO14443B_HALT(byte[] serial_id, byte[] outdata, ref int outlen, ref byte errCode) {
-            int rtnCode = Function((byte)device_addr, 0x0E, serial_id, serial_id.Length, outdata, ref outlen, ref errCode);
-            return rtnCode;
+            return Function((byte)device_addr, 0x0E, serial_id, serial_id.Length, outdata, ref outlen, ref errCode);
         }
 
         public int API_ISO14443B_Transfer_Command(byte[] transfer_data, byte[] outdata, ref int outlen, ref byte errCode) {
-            int rtnCode = Function((byte)device_addr, 0x0E, transfer_data, transfer_data.Length, outdata, ref outlen, ref errCode);
-            return rtnCode;
+            return Function((byte)device_addr, 0x0E, transfer_data, transfer_data.Length, outdata, ref outlen, ref errCode);
 
         }
 
