@@ -649,7 +649,7 @@ namespace HF_Reader {
                 StopBits stopbits = StopBits.One;
 
                 // Returns silently when no port is selected or the selected entry is empty.
-                if (!(cbPort.SelectedItem != null && !cbPort.SelectedItem.Equals(null)) || cbPort.SelectedItem.Equals(""))
+                if (cbPort.SelectedItem == null || cbPort.SelectedItem.Equals(""))
                     return;
 
                 // Index order matches the cbBaudrate items. An index outside 0–4, including -1,
